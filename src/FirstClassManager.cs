@@ -206,11 +206,11 @@ public class FirstClassManager: MonoBehaviour
             // Lerp(0,1,t) returns t here, so alpha rises by deltaTime per frame and the fade takes
             // about one second.
             sceneLoadFadeCG.alpha += Mathf.Lerp(0f, 1f, Time.deltaTime);
-            yield return null;
             if (sceneLoadFadeCG.alpha >= 1)
             {
                 break;
             }
+            yield return null;
         }
     }
 

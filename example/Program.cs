@@ -128,7 +128,7 @@ public static class Program
     /// <summary>
     /// One line of what the screen would show, with the sounds played since the last line.
     /// </summary>
-    public static string Screen()
+    private static string Screen()
     {
         GameObject key = GameObject.Find("Key");
         GameObject door = GameObject.Find("Locked Door");

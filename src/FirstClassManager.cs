@@ -125,8 +125,9 @@ public class FirstClassManager: MonoBehaviour
                 dieCount.text = "You used <color=#FF0000>" + GlobalValue.playerDieCount + "</color> " + "balls!";
             }
 
-            // Parts are printed without zero padding, e.g. "2 : 5 . 78".
-            T.text = "Total time spent: " + minutes + " : " + seconds + " . " + milliseconds;
+            // Minutes and seconds are printed without zero padding, milliseconds with three digits,
+            // e.g. "2 : 5 . 078".
+            T.text = "Total time spent: " + minutes + " : " + seconds + " . " + milliseconds.ToString("000");
         }
     }
 

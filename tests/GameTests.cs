@@ -221,11 +221,11 @@ public class GameTests
     public void Level8FinishFadesToTheEndScreenWithDeathsAndTime()
     {
         StartAt(8);
-        Run("wait 58", "hold 1 3.6");
+        Run("wait 58.5", "hold 1 3.6");
         Assert.Contains("level 9 | player gone", Run("wait 2"));
         Assert.Contains("fade 1.00", Run("wait 0"));
         Assert.Contains("Perfect !", Text("Player Dies Count"));
-        Assert.Matches(@"^Total time spent: 1 : 6 \. \d+$", Text("Timer"));
+        Assert.Equal("Total time spent: 1 : 7 . 083", Text("Timer"));
 
         PlayableDirector ending = GameObject.Find("Level 9 Timeline").GetComponent<PlayableDirector>();
         Run("wait 1.3");

@@ -13,8 +13,8 @@ using UnityEngine.Playables;
 /// </summary>
 public class FirstClassManager: MonoBehaviour
 {
-    private bool BGMActive;
-    private bool SEActive;
+    private bool muteBGM;
+    private bool muteSE;
 
     [SerializeField] private Image BGMImage;
     [SerializeField] private Image SEImage;
@@ -61,12 +61,11 @@ public class FirstClassManager: MonoBehaviour
 
     void Update()
     {
-        BGMImage.enabled = BGMActive;
-        SEImage.enabled = SEActive;
+        BGMImage.enabled = muteBGM;
+        SEImage.enabled = muteSE;
 
-        // BGMActive true means muted, and the mute icon image is shown in that state.
-        BGMPlayer.mute = BGMActive;
-        SEPlayer.mute = SEActive;
+        BGMPlayer.mute = muteBGM;
+        SEPlayer.mute = muteSE;
 
         // Escape toggles pause only on playable levels, never while the setting menu is open or on
         // the end screen.
@@ -108,7 +107,7 @@ public class FirstClassManager: MonoBehaviour
         if (GlobalValue.onPlayerLevel == 9)
         {
             TextMeshProUGUI dieCount = GameObject.Find("Player Dies Count").GetComponent<TextMeshProUGUI>();
-            TextMeshProUGUI T = GameObject.Find("Timer").GetComponent<TextMeshProUGUI>();
+            TextMeshProUGUI timer = GameObject.Find("Timer").GetComponent<TextMeshProUGUI>();
 
             // Zero deaths shows "Perfect", 1 to 3 amber, 4 or more red.
             if (GlobalValue.playerDieCount == 0)
@@ -127,18 +126,18 @@ public class FirstClassManager: MonoBehaviour
 
             // Minutes and seconds are printed without zero padding, milliseconds with three digits,
             // e.g. "2 : 5 . 078".
-            T.text = "Total time spent: " + minutes + " : " + seconds + " . " + milliseconds.ToString("000");
+            timer.text = "Total time spent: " + minutes + " : " + seconds + " . " + milliseconds.ToString("000");
         }
     }
 
     public void BGMMuted()
     {
-        BGMActive = !BGMActive;
+        muteBGM = !muteBGM;
     }
 
     public void SEMuted()
     {
-        SEActive = !SEActive;
+        muteSE = !muteSE;
     }
 
     public void PauseMenuClose()

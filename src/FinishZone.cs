@@ -158,8 +158,8 @@ public class FinishZone: MonoBehaviour
                 case 8:
                     // On the last level the end sequence starts and the zone survives the scene
                     // change so its timeline can keep running.
-                    FirstClassManager scm = FindObjectOfType<FirstClassManager>();
-                    StartCoroutine(scm.GameEnd());
+                    FirstClassManager firstClassManager = FindObjectOfType<FirstClassManager>();
+                    StartCoroutine(firstClassManager.GameEnd());
                     DontDestroyOnLoad(GameObject.Find("Finish Zone"));
                     finish.time = level8Second + .1f;
                     PlayerCanJump(false);

@@ -141,10 +141,10 @@ namespace UnityEngine
 
         public void StartCoroutine(IEnumerator routine)
         {
-            Engine.Routine started = new Engine.Routine { owner = this, body = routine };
-            if (Engine.Advance(started))
+            Engine.Routine running = new Engine.Routine { owner = this, body = routine };
+            if (Engine.Advance(running))
             {
-                Engine.routines.Add(started);
+                Engine.routines.Add(running);
             }
         }
 
